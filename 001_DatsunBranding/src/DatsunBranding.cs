@@ -1,0 +1,66 @@
+using System;
+using MSCLoader;
+using UnityEngine;
+
+namespace DatsunBranding
+{
+    public partial class DatsunBranding : Mod
+    {
+        public override string ID => "DatsunBranding"; //Your mod ID (unique)
+        public override string Name => "DatsunBranding"; //You mod name
+        public override string Author => "CallaTro"; //Your Username
+        public override string Version => "1.2"; //Version
+        public override bool UseAssetsFolder => true;
+
+        public override void OnLoad()
+        {
+
+            // load the asset bundle
+            var bundle = LoadAssets.LoadBundle(this, "emblems.unity3d");
+
+            // load the mesh asset from the bundle
+            Mesh meshobject = bundle.LoadAsset<Mesh>("grille.obj");
+            Mesh meshobject1 = bundle.LoadAsset<Mesh>("grille1.obj");
+            Mesh meshobject2 = bundle.LoadAsset<Mesh>("grille_gt.obj");
+            Mesh meshobject3 = bundle.LoadAsset<Mesh>("bootlid_emblem.obj");
+            Mesh meshobject4 = bundle.LoadAsset<Mesh>("Valve.obj");
+            Mesh meshobject5 = bundle.LoadAsset<Mesh>("Console.obj");
+            Mesh meshobject6 = bundle.LoadAsset<Mesh>("fl.obj");
+            Mesh meshobject7 = bundle.LoadAsset<Mesh>("fr.obj");
+            Mesh meshobject8 = bundle.LoadAsset<Mesh>("rl.obj");
+            Mesh meshobject9 = bundle.LoadAsset<Mesh>("rr.obj");
+            GameObject meshobject10 = bundle.LoadAsset<GameObject>("Blinker.prefab");
+            GameObject meshobject11 = bundle.LoadAsset<GameObject>("Blinker 1.prefab");
+            Texture meshobject12 = bundle.LoadAsset<Texture2D>("ATLAS_MOTORPARTS.png");
+            Texture meshobject13 = bundle.LoadAsset<Texture2D>("ATLAS_MOTORPARTS 1.png");
+            // Unload(false) frees the bundle but keeps the assets already loaded, so every
+            // LoadAsset call must come before this line.
+            bundle.Unload(false);
+            // Instantiate makes scene copies of the prefabs; the copies stay valid after the
+            // bundle is unloaded.
+            BlinkerL = UnityEngine.Object.Instantiate(meshobject10.gameObject);
+            BlinkerR = UnityEngine.Object.Instantiate(meshobject11.gameObject);
+            // GameObject.Find only sees active objects. If a part is not in the scene, this
+            // returns null and throws, and every later swap in OnLoad is skipped.
+            GameObject.Find("grille gt(Clone)").transform.GetComponent<MeshFilter>().mesh = meshobject2;
+            GameObject.Find("bootlid_emblem").transform.GetComponent<MeshFilter>().mesh = meshobject3;
+            // .material gives this renderer its own material instance, so other objects sharing
+            // the material keep the stock texture.
+            GameObject.Find("grille(Clone)").transform.GetComponent<Renderer>().material.SetTexture("_MainTex", meshobject13);
+            // The blinker is parented first, so the localPosition below is measured from the Left
+            // or Right indicator node.
+            BlinkerL.transform.SetParent(GameObject.Find("SATSUMA(557kg, 248)/Electricity/PowerON/Indicators").transform.FindChild("Left"));
+            BlinkerL.transform.localPosition = new Vector3(-0.315f, 0.15f, 1.725f);
+            BlinkerR.transform.SetParent(GameObject.Find("SATSUMA(557kg, 248)/Electricity/PowerON/Indicators").transform.FindChild("Right"));
+            // The x offset mirrors the left blinker's -0.315.
+            BlinkerR.transform.localPosition = new Vector3(0.315f, 0.15f, 1.725f);
+            // materials[1] needs at least two materials on the renderer, or it throws.
+            GameObject.Find("grille gt(Clone)").transform.GetComponent<Renderer>().materials[1].SetTexture("_MainTex", meshobject13);
+            GameObject.Find("rocker cover gt(Clone)").transform.GetComponent<MeshFilter>().mesh = meshobject4;
+            GameObject.Find("grille(Clone)").transform.GetComponent<MeshFilter>().mesh = meshobject;
+            GameObject.Find("grille(Clone)/mesh").transform.GetComponent<MeshFilter>().mesh = meshobject1;
+            GameObject.Find("grille(Clone)/mesh").transform.GetComponent<Renderer>().materials[1].SetTexture("_MainTex", meshobject13);
+
+        }
+    }
+}
