@@ -29,7 +29,7 @@ static class Play
     }
 
     /// <summary>Runs the commands and returns what they printed.</summary>
-    internal static string Run(this Game game, params string[] lines)
+    internal static string Type(this Game game, params string[] lines)
     {
         var output = new StringWriter();
         var console = Console.Out;
@@ -40,4 +40,8 @@ static class Play
     }
 
     internal static GameObject Find(string path) => Game.Find(path);
+    internal static T Get<T>(string path) => Find(path).GetComponent<T>();
+
+    /// <summary>A global PlayMaker variable's value, as the game shows it.</summary>
+    internal static string Var(this Game game, string name) => game.Type($"var {name}").Trim().Split(" = ", 2)[1];
 }

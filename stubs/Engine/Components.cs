@@ -78,7 +78,7 @@ namespace UnityEngine
                 float t = c.Hit(ray);
                 if (t >= 0 && t <= maxDistance && t < best) { best = t; hitInfo = new RaycastHit { transform = c.transform, distance = t }; }
             }
-            return best <= maxDistance;
+            return !(hitInfo.transform is null);
         }
     }
 

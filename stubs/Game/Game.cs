@@ -15,6 +15,9 @@ namespace StandIn
     public class Game
     {
         readonly List<Mod> mods = new List<Mod>();
+        /// <summary>The game's own save: the day and the player's money.</summary>
+        static string GameSave => Path.Combine(Application.persistentDataPath, "game.txt");
+        static readonly string[] Kept = { "GlobalDay", "PlayerMoney" };
         bool playing;
 
         /// <summary>Starts as the loader does: the save folder, the mods and their settings, then the menu.</summary>
@@ -54,9 +57,17 @@ namespace StandIn
         {
             if (playing) { Console.WriteLine("Already in the game."); return; }
             if (newGame) foreach (var mod in mods) Call(mod, mod.OnNewGame);
-            playing = true;
             Scene.LoadScene();
             World.Build();
+            if (!newGame && File.Exists(GameSave))
+                foreach (var line in File.ReadAllLines(GameSave)) Set(FsmVariables.GlobalVariables.Find(line.Split(' ')[0]), line.Split(' ')[1]);
+            LoadMods();
+        }
+
+        /// <summary>The loader's part of loading the game, once the world is built.</summary>
+        internal void LoadMods()
+        {
+            playing = true;
             foreach (var mod in mods) Call(mod, mod.OnLoad);
             Scene.Frame();
             foreach (var mod in mods.Where(m => m.SecondPass)) Call(mod, mod.SecondPassOnLoad);
@@ -79,7 +90,10 @@ namespace StandIn
                 case "play": Load(false); break;
                 case "newgame": Load(true); break;
                 case "setting": Setting(a); break;
-                case "save": foreach (var mod in mods) Call(mod, mod.OnSave); break;
+                case "save":
+                    foreach (var mod in mods) Call(mod, mod.OnSave);
+                    File.WriteAllLines(GameSave, Kept.Select(v => $"{v} {FsmVariables.GlobalVariables.Find(v).Boxed}"));
+                    break;
                 case "goto":
                     World.Player.transform.position = new Vector3(float.Parse(a[0]), float.Parse(a[1]), float.Parse(a[2]));
                     Scene.Frame();
@@ -128,10 +142,12 @@ namespace StandIn
         {
             var v = variables.Find(name) ?? throw new Exception($"No such variable: {name}");
             string text = string.Join(" ", value);
-            if (text != "")
-                v.Boxed = v is FsmString ? text : v is FsmGameObject ? Find(text) : Convert.ChangeType(text, v.Boxed?.GetType() ?? typeof(string));
+            if (text != "") Set(v, text);
             Console.WriteLine($"{name} = {Text(v.Boxed)}");
         }
+
+        static void Set(NamedVariable v, string text) =>
+            v.Boxed = v is FsmString ? text : v is FsmGameObject ? Find(text) : Convert.ChangeType(text, v.Boxed.GetType());
 
         static string Text(object o) => o is float f ? f.ToString("0.###") : o is UnityEngine.Object u ? (u == null ? "none" : u.name) : o?.ToString() ?? "none";
 
