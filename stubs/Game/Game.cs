@@ -79,7 +79,7 @@ namespace StandIn
             var words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             if (words.Length == 0) return true;
             try { return Do(words[0], words.Skip(1).ToArray()); }
-            catch (Exception e) { Console.WriteLine(e); return true; }
+            catch (Exception e) { Console.WriteLine(e.Message); return true; }
         }
 
         bool Do(string command, string[] a)
