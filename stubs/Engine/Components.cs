@@ -84,7 +84,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component { public bool isKinematic; }
 
-    public struct JointLimits { public float min, max; }
+    public struct JointLimits { public float min; }
 
     public class HingeJoint : Component { public JointLimits limits; }
 
@@ -114,8 +114,8 @@ namespace UnityEngine
 
     public static class LayerMask
     {
-        static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "Parts" };
-        public static int NameToLayer(string layerName) => Array.IndexOf(layers, layerName);
+        static readonly Dictionary<string, int> layers = new Dictionary<string, int> { ["Default"] = 0, ["Parts"] = 19 };
+        public static int NameToLayer(string layerName) => layers.TryGetValue(layerName, out int layer) ? layer : -1;
     }
 
     public static class Application
@@ -125,7 +125,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
     }
 
@@ -169,7 +168,6 @@ namespace UnityEngine
         public Material[] materials
         {
             get { if (!own) { shared = shared.Select(m => new Material(m)).ToArray(); own = true; } return shared; }
-            set { shared = value.ToArray(); own = false; }
         }
 
         public Material material
@@ -232,5 +230,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
+    public enum ReflectionProbeUsage { Off, BlendProbes }
 }

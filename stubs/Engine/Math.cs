@@ -106,9 +106,6 @@ namespace UnityEngine
             double pitch = -Math.Atan2(dir.y, Math.Sqrt(dir.x * dir.x + dir.z * dir.z)) * 180 / Math.PI;
             return Euler(new Vector3((float)pitch, (float)yaw, 0));
         }
-
-        public override bool Equals(object o) => o is Quaternion q && this == q;
-        public override int GetHashCode() => 0;
     }
 
     public static class Mathf

@@ -51,8 +51,7 @@ namespace StandIn
                 var next = t is null ? Scene.roots.FirstOrDefault(r => r.name == part)?.transform : t.Find(part);
                 if (next is null)
                 {
-                    next = new GameObject(part, t is null).transform;
-                    if (t != null) { next.parentValue = t; t.children.Add(next); }
+                    next = (t is null ? new GameObject(part) : t.gameObject.Child(part)).transform;
                     if (i == parts.Length - 1) { next.position = position ?? next.position; next.gameObject.SetActive(active); }
                 }
                 t = next;
