@@ -87,11 +87,8 @@ public class RentApartmentWorldTests
     [Fact]
     public void ABurntHouseLeavesTheFlatUnfurnished()
     {
-        var game = Play.Start();
-        UnityEngine.Scene.LoadScene();
-        StandIn.World.Build();
-        Play.Find("YARD/Building/HOUSEFIRE/Kitchen/1").SetActive(true);
-        game.LoadMods();
+        Play.Start().Type("play", "set \"HOUSEFIRE/Kitchen/1\" on", "save");
+        Play.Start(fresh: false).Type("play");
         Assert.True(Play.Get<ApartmentController>("HouseController").houseBurnt);
         Assert.NotNull(Play.Find("npcLandlord(Clone)"));
         Assert.Throws<System.Exception>(() => Play.Find("LIGHT(Clone)"));

@@ -15,7 +15,7 @@ namespace StandIn
     public class Game
     {
         readonly List<Mod> mods = new List<Mod>();
-        /// <summary>The game's own save: the day and the player's money.</summary>
+        /// <summary>The game's own save: the day, the player's money and the house fires that burn.</summary>
         static string GameSave => Path.Combine(Application.persistentDataPath, "game.txt");
         static readonly string[] Kept = { "GlobalDay", "PlayerMoney" };
         bool playing;
@@ -60,12 +60,14 @@ namespace StandIn
             Scene.LoadScene();
             World.Build();
             if (!newGame && File.Exists(GameSave))
-                foreach (var line in File.ReadAllLines(GameSave)) Set(FsmVariables.GlobalVariables.Find(line.Split(' ')[0]), line.Split(' ')[1]);
+                foreach (var w in File.ReadAllLines(GameSave).Select(line => line.Split(' ')))
+                    if (w[0] == "HOUSEFIRE") Find($"YARD/Building/HOUSEFIRE/{w[1]}/1").SetActive(true);
+                    else Set(FsmVariables.GlobalVariables.Find(w[0]), w[1]);
             LoadMods();
         }
 
         /// <summary>The loader's part of loading the game, once the world is built.</summary>
-        internal void LoadMods()
+        void LoadMods()
         {
             playing = true;
             foreach (var mod in mods) Call(mod, mod.OnLoad);
@@ -92,7 +94,8 @@ namespace StandIn
                 case "setting": Setting(a); break;
                 case "save":
                     foreach (var mod in mods) Call(mod, mod.OnSave);
-                    File.WriteAllLines(GameSave, Kept.Select(v => $"{v} {FsmVariables.GlobalVariables.Find(v).Boxed}"));
+                    var fires = Find("YARD/Building/HOUSEFIRE").transform.children.Where(room => room.Find("1").gameObject.activeSelf);
+                    File.WriteAllLines(GameSave, Kept.Select(v => $"{v} {FsmVariables.GlobalVariables.Find(v).Boxed}").Concat(fires.Select(room => "HOUSEFIRE " + room.name)));
                     break;
                 case "goto":
                     World.Player.transform.position = new Vector3(float.Parse(a[0]), float.Parse(a[1]), float.Parse(a[2]));
@@ -163,6 +166,7 @@ namespace StandIn
                     MeshFilter f => "mesh " + Text(f.mesh),
                     Renderer r => $"enabled {r.enabled}, materials " + string.Join(", ", r.shared.Select(m => m.name + string.Concat(m.properties.Select(p => $" {p.Key} {Text(p.Value)}")))),
                     Collider col => $"enabled {col.enabled}",
+                    HingeJoint h => "limits.min " + Text(h.limits.min),
                     PlayMakerFSM fsm => $"enabled {fsm.enabled}, state {fsm.Fsm.active?.Name ?? "none"}",
                     Behaviour b => $"enabled {b.enabled}",
                     _ => "",
