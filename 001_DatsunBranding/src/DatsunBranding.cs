@@ -40,9 +40,10 @@ namespace DatsunBranding
             // bundle is unloaded.
             BlinkerL = UnityEngine.Object.Instantiate(meshobject10.gameObject);
             BlinkerR = UnityEngine.Object.Instantiate(meshobject11.gameObject);
-            // GameObject.Find only sees active objects. If a part is not in the scene, this
-            // returns null and throws, and every later swap in OnLoad is skipped.
-            GameObject.Find("grille gt(Clone)").transform.GetComponent<MeshFilter>().mesh = meshobject2;
+            // GameObject.Find only sees active objects. The GT parts are in the scene only once
+            // bought, so they are swapped only when found.
+            GameObject grilleGt = GameObject.Find("grille gt(Clone)");
+            if (grilleGt != null) grilleGt.transform.GetComponent<MeshFilter>().mesh = meshobject2;
             GameObject.Find("bootlid_emblem").transform.GetComponent<MeshFilter>().mesh = meshobject3;
             // .material gives this renderer its own material instance, so other objects sharing
             // the material keep the stock texture.
@@ -55,8 +56,9 @@ namespace DatsunBranding
             // The x offset mirrors the left blinker's -0.315.
             BlinkerR.transform.localPosition = new Vector3(0.315f, 0.15f, 1.725f);
             // materials[1] needs at least two materials on the renderer, or it throws.
-            GameObject.Find("grille gt(Clone)").transform.GetComponent<Renderer>().materials[1].SetTexture("_MainTex", meshobject13);
-            GameObject.Find("rocker cover gt(Clone)").transform.GetComponent<MeshFilter>().mesh = meshobject4;
+            if (grilleGt != null) grilleGt.transform.GetComponent<Renderer>().materials[1].SetTexture("_MainTex", meshobject13);
+            GameObject rockerCoverGt = GameObject.Find("rocker cover gt(Clone)");
+            if (rockerCoverGt != null) rockerCoverGt.transform.GetComponent<MeshFilter>().mesh = meshobject4;
             GameObject.Find("grille(Clone)").transform.GetComponent<MeshFilter>().mesh = meshobject;
             GameObject.Find("grille(Clone)/mesh").transform.GetComponent<MeshFilter>().mesh = meshobject1;
             GameObject.Find("grille(Clone)/mesh").transform.GetComponent<Renderer>().materials[1].SetTexture("_MainTex", meshobject13);
