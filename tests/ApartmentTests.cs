@@ -142,6 +142,8 @@ public class ApartmentTests
         Assert.Equal(10, Play.Find("RallyCar1").transform.localPosition.x);
         game.Type("wait 60.1");
         Assert.Equal(160, Play.Find("RallyCar1").transform.localPosition.x);
+        game.Type("var RallyDay false", "wait 150");
+        Assert.Equal(150, Play.Find("RallyCar0").transform.localPosition.x);
     }
 
     [Fact]

@@ -77,6 +77,8 @@ public class LandlordTests
         Assert.Equal("I had to change the lock so you'll pay for it!", game.Var("GUIsubtitle"));
         game.Type(Keys);
         Assert.Equal("rent apartment for a week and take keys, 1700mk", game.Var("GUIinteraction"));
+        game.Type("var PlayerMoney 1700", "click");
+        Assert.Equal(0, Landlord.billsDayCount);
     }
 
     [Fact]
@@ -92,6 +94,11 @@ public class LandlordTests
         game.Type("parent PLAYER none", "set SleepEyes off", "wait 0.1");
         Assert.False(Play.Find("Sleep(Clone)").activeSelf);
         game.Type(AtLandlord);
+        Assert.StartsWith("I had to drag your ass out of my house", game.Var("GUIsubtitle"));
+        game.Type(Far);
+        Days(game, 12);
+        game.Type(AtLandlord);
+        Assert.False(Landlord.changedLock);
         Assert.StartsWith("I had to drag your ass out of my house", game.Var("GUIsubtitle"));
     }
 

@@ -383,6 +383,9 @@ namespace RentApartment
             ac.keys = false;
             billsPaid = false;
             lateBills = false;
+            // The flat is lost, so the count starts again: no lock change follows an eviction,
+            // and the next keys buy a full week.
+            billsDayCount = 0;
 	        if(!keepBed)
             {
                 // keepBed true keeps the bed in place after eviction. false removes all ownership

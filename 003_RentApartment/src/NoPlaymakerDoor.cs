@@ -57,8 +57,9 @@ namespace RentApartment {
                 else {
                     targetRot = Quaternion.Euler(new Vector3(0, openTarget, 0));
                 }
-                StartCoroutine(ChangePosition());
+                // Set before the start, since a door already at its target ends the move at once.
                 doorMoving = true;
+                StartCoroutine(ChangePosition());
                 open = true;
             }
         }
@@ -73,8 +74,8 @@ namespace RentApartment {
                 else {
                     targetRot = Quaternion.Euler(new Vector3(0, closedTarget, 0));
                 }
-                StartCoroutine(ChangePosition());
                 doorMoving = true;
+                StartCoroutine(ChangePosition());
                 open = false;
             }
         }

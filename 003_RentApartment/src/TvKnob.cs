@@ -83,10 +83,10 @@ namespace RentApartment {
         }
 
         IEnumerator ForceRally() {
-            while(rally.childCount > 0) {
+            while(FsmVariables.GlobalVariables.GetFsmBool("RallyDay").Value) {
                 foreach(Transform c in rallyCars) {
                     // Shifts each car by +150 on x and -150 on y, one car every 60 seconds, and
-                    // repeats while RALLY has any child.
+                    // repeats while it is rally day.
                     c.localPosition = new Vector3(c.localPosition.x + 150, c.localPosition.y - 150, c.localPosition.z);
                     yield return new WaitForSeconds(60);
                 }
