@@ -165,11 +165,11 @@ namespace RentApartment
 
                 if (keys)
                 {
-                    InitializeOwnershipFuntions();
+                    InitializeOwnershipFunctions();
                 }
                 else if (!keys)
                 {
-                    RemoveOwnershipFuntions();
+                    RemoveOwnershipFunctions();
                 }
             }
         }
@@ -297,11 +297,11 @@ namespace RentApartment
             // InitializeStructure stands in at home, and it is switched off here.
             dummyMailbox.SetActive(false);
 
-            TeleportObjectApt(5, tvPrograms.gameObject, new Vector3(-1285.6f, 0.9f, 1074.045f), new Vector3(0, 120, 0));
+            TeleportObjectApt(5, tvPrograms, new Vector3(-1285.6f, 0.9f, 1074.045f), new Vector3(0, 120, 0));
             // Passing false keeps the rally sound under its current parent and only moves it
             // locally, so these coordinates are relative to that parent. The suski trigger below
             // works the same way.
-            TeleportObjectApt(6, rallySound.gameObject, new Vector3(-1285.6f, 0.9f, 1074.045f), new Vector3(0, 120, 0), false);
+            TeleportObjectApt(6, rallySound, new Vector3(-1285.6f, 0.9f, 1074.045f), new Vector3(0, 120, 0), false);
             // The home TV is switched off by the same event a power cut uses, so it cannot run at
             // the same time as the flat copy.
             if (homeTv.Fsm.GetFsmBool("Open").Value)
@@ -329,7 +329,7 @@ namespace RentApartment
             elecBills.SendEvent("GLOBALEVENT");
             phoneBills.SendEvent("GLOBALEVENT");
 
-            TeleportObjectApt(7, murderTrigger.gameObject, new Vector3(-1282.886f, 0.5f, 1079.354f), new Vector3(0, 212.15f, 0));
+            TeleportObjectApt(7, murderTrigger, new Vector3(-1282.886f, 0.5f, 1079.354f), new Vector3(0, 212.15f, 0));
             TeleportObjectApt(8, suskiTrigger, new Vector3(-1286.48f, 0.6f, 1081.28f), new Vector3(0, 121f, 0), false);
             dynamicObjectsInApartment = true;
         }
@@ -340,8 +340,8 @@ namespace RentApartment
             LetterProcyon.SetActive(letterOriginalState);
             dummyMailbox.SetActive(true);
 
-            TeleportObjectHome(5, tvPrograms.gameObject);
-            TeleportObjectHome(6, rallySound.gameObject, false);
+            TeleportObjectHome(5, tvPrograms);
+            TeleportObjectHome(6, rallySound, false);
             tv.SetActive(false);
             // The home TV was turned off on the way out, so the same event is sent again here to
             // toggle it back.
@@ -365,7 +365,7 @@ namespace RentApartment
             }
             phoneBills.FsmVariables.FloatVariables[10].Value = phoneOriginalValues[10];
 
-            TeleportObjectHome(7, murderTrigger.gameObject);
+            TeleportObjectHome(7, murderTrigger);
             TeleportObjectHome(8, suskiTrigger);
             dynamicObjectsInApartment = false;
         }
@@ -439,7 +439,7 @@ namespace RentApartment
 
 
 
-        public void InitializeOwnershipFuntions()
+        public void InitializeOwnershipFunctions()
         {
             bed.SetActive(true);
             // The position is set again because the bed may have been moved while it was inactive.
@@ -453,7 +453,7 @@ namespace RentApartment
         /// objects still in the flat are boxed, the box is set down by the entrance, and open doors
         /// are shut.
         /// </summary>
-        public void RemoveOwnershipFuntions(bool keepBedActive = false)
+        public void RemoveOwnershipFunctions(bool keepBedActive = false)
         {
             savePoint.SetActive(false);
             if (objectsInApartment)

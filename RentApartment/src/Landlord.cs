@@ -165,7 +165,7 @@ namespace RentApartment
                         wait = true;
                         // Assumes the player's transform is nested three levels under the sleeping
                         // furniture.
-                        if (ac.player.transform.parent.parent.parent.gameObject == sofaBed)
+                        if (ac.player.parent.parent.parent.gameObject == sofaBed)
                         {
                             sofaBed.transform.localPosition = new Vector3(-1284.136f, 0.35f, 1084.781f); //position fix for the bed if you wake up in the sofa
                         }
@@ -375,7 +375,7 @@ namespace RentApartment
             {
                 billsDayCount = 0;
             }
-            ac.InitializeOwnershipFuntions();
+            ac.InitializeOwnershipFunctions();
         }
 
         public void BillsOutdated(bool keepBed = false)
@@ -390,11 +390,11 @@ namespace RentApartment
             {
                 // keepBed true keeps the bed in place after eviction. false removes all ownership
                 // items.
-                ac.RemoveOwnershipFuntions(false);
+                ac.RemoveOwnershipFunctions(false);
             }
             else if(keepBed == true)
             {
-                ac.RemoveOwnershipFuntions(true);
+                ac.RemoveOwnershipFunctions(true);
             }
         }
 

@@ -65,7 +65,7 @@ namespace RentApartment {
 
                     using(CryptoStream cryptoStream = new CryptoStream(streamReader, decryptor, CryptoStreamMode.Read)) {
                         // If the stored type is not a SaveData, the result is null.
-                        SaveData loadedData = (T)serializer.Deserialize(cryptoStream) as SaveData;
+                        SaveData loadedData = serializer.Deserialize(cryptoStream) as SaveData;
 
                         streamReader.Close();
                         return loadedData;
